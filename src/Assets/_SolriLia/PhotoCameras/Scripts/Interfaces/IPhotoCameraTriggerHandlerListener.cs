@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Meldator.PhotoCamera
+{
+    public interface IPhotoCameraTriggerHandlerListener
+    {
+        void OnCameraTakePhoto(Transform cameraTransform);
+    }
+}
