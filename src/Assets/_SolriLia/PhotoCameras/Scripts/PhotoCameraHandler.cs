@@ -62,8 +62,6 @@ namespace Meldator.PhotoCamera
 
                 currentCamera.grabbable.OnGrabBegin += (avatar, _) => OnLocalGrabBegin(cameraIndex, avatar);
                 currentCamera.grabbable.OnRemoteGrabBegin += (avatar, _) => OnRemoteGrabBegin(cameraIndex, avatar);
-                currentCamera.grabbable.OnGrabBegin += (localPlayer, _) => OnLocalGrabBegin(cameraIndex, localPlayer);
-                currentCamera.grabbable.OnRemoteGrabBegin += (remotePlayer, _) => OnRemoteGrabBegin(cameraIndex, remotePlayer);
 
                 currentCamera.grabbable.OnGrabEnd += (_) => OnLocalGrabEnd(cameraIndex);
                 currentCamera.grabbable.OnRemoteGrabEnd += () => OnRemoteGrabEnd(cameraIndex);
