@@ -11,7 +11,7 @@ namespace Meldator.PhotoCamera
 
         private readonly IPhotoCameraTracking tracking;
 
-        private readonly PhotoCameraData[] cameradataArray;
+        private readonly PhotoCameraData[] cameraDataArray;
 
         // Reused to set the picture texture on renderers.
         private MaterialPropertyBlock materialPropertyBlock;
@@ -38,7 +38,7 @@ namespace Meldator.PhotoCamera
 
         public PhotoCameraHandler(IPhotoCameraListener photoCameraListener, PhotoCameraData[] cameraDataArray, IPhotoCameraTracking tracking, GrabbableHandler grabbableHandler)
         {
-            cameradataArray = cameraDataArray;
+            this.cameraDataArray = cameraDataArray;
             this.grabbableHandler = grabbableHandler;
             this.tracking = tracking;
             this.photoCameraListener = photoCameraListener;
@@ -51,10 +51,10 @@ namespace Meldator.PhotoCamera
         /// </summary>
         public void Start()
         {
-            for (int i = 0; i < cameradataArray.Length; i++)
+            for (int i = 0; i < cameraDataArray.Length; i++)
             {
                 int cameraIndex = i;
-                PhotoCameraData currentCamera = cameradataArray[cameraIndex];
+                PhotoCameraData currentCamera = cameraDataArray[cameraIndex];
                 grabbableHandler.RegisterGrabbableInstance(currentCamera.grabbable);
 
                 leftScale = rightScale = currentCamera.transform.localScale;
@@ -83,7 +83,7 @@ namespace Meldator.PhotoCamera
 
         public PhotoCameraData GetPhotoCameraData(int cameraIndex)
         {
-            return cameradataArray[cameraIndex];
+            return cameraDataArray[cameraIndex];
         }
 
         /// <summary>
@@ -91,12 +91,12 @@ namespace Meldator.PhotoCamera
         /// </summary>
         public void SetLocalPictureRenderer(int cameraIndex, Renderer renderer)
         {
-            cameradataArray[cameraIndex].localPictureRenderer = renderer;
+            cameraDataArray[cameraIndex].localPictureRenderer = renderer;
         }
 
         public void SetRemotePictureRenderer(int cameraIndex, Renderer renderer)
         {
-            cameradataArray[cameraIndex].remotePictureRenderer = renderer;
+            cameraDataArray[cameraIndex].remotePictureRenderer = renderer;
         }
 
         private void OnLocalGrabBegin(int cameraIndex, LocalPlayer localPlayer)
@@ -107,7 +107,7 @@ namespace Meldator.PhotoCamera
 
         private void OnLocalGrabEnd(int cameraIndex)
         {
-            cameradataArray[cameraIndex].heldBy = NO_HOLDER;
+            cameraDataArray[cameraIndex].heldBy = NO_HOLDER;
             onCameraGrabEnd?.Invoke(cameraIndex, true);
             Reset(cameraIndex);
         }
@@ -120,7 +120,7 @@ namespace Meldator.PhotoCamera
 
         private void OnRemoteGrabEnd(int cameraIndex)
         {
-            cameradataArray[cameraIndex].heldBy = NO_HOLDER;
+            cameraDataArray[cameraIndex].heldBy = NO_HOLDER;
             onCameraGrabEnd?.Invoke(cameraIndex, false);
             Reset(cameraIndex);
         }
@@ -129,7 +129,7 @@ namespace Meldator.PhotoCamera
         // and the mirrored model scale.
         private void OnGrabbed(int cameraIndex, int heldBy)
         {
-            var currentPhotoCameraData = cameradataArray[cameraIndex];
+            var currentPhotoCameraData = cameraDataArray[cameraIndex];
             currentPhotoCameraData.heldBy = heldBy;
             currentPhotoCameraData.isLeft = currentPhotoCameraData.grabbable.IsHeldInLeft;
             currentPhotoCameraData.cameraModelTransform.localScale = currentPhotoCameraData.isLeft ? leftScale : rightScale;
@@ -139,9 +139,9 @@ namespace Meldator.PhotoCamera
         // is being held by a remote player.
         public void Tick()
         {
-            for (int i = 0; i < cameradataArray.Length; i++)
+            for (int i = 0; i < cameraDataArray.Length; i++)
             {
-                var currentCamera = cameradataArray[i];
+                var currentCamera = cameraDataArray[i];
                 if (currentCamera.heldBy != NO_HOLDER)
                 {
                     float triggerValue = photoCameraListener.OnCheckForButtonPress(currentCamera.heldBy, currentCamera.isLeft);
@@ -167,7 +167,7 @@ namespace Meldator.PhotoCamera
         // matching picture renderer.
         private void TakePicture(int cameraIndex)
         {
-            PhotoCameraData currentCamera = cameradataArray[cameraIndex];
+            PhotoCameraData currentCamera = cameraDataArray[cameraIndex];
             photoCameraListener.OnBeforeCaptureFrame(currentCamera.cameraModelTransform);
 
             // Notify the trigger handler listener.
@@ -218,7 +218,7 @@ namespace Meldator.PhotoCamera
 
         public void Stop()
         {
-            foreach (var camera in cameradataArray)
+            foreach (var camera in cameraDataArray)
             {
                 camera.grabbable.RemoveAllDelegates();
                 camera.resetCameraUIRPC = null;
