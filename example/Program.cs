@@ -80,7 +80,7 @@ class Game : IPhotoCameraListener, IPhotoCameraTracking, IPhotoCameraTriggerHand
     // Trigger pull of this frame, the same for every holder.
     public float pull;
 
-    public void OnBeforeCaptureFrame(Transform cameraTargetCamera) => Console.WriteLine("listener: before capture frame");
+    public void OnBeforeCaptureFrame(Transform cameraModelTransform) => Console.WriteLine("listener: before capture frame");
 
     public float OnCheckForButtonPress(int heldBy, bool isLeft) => pull;
 

@@ -38,7 +38,7 @@ public class PhotoCameraHandlerTests : IPhotoCameraListener, IPhotoCameraTrackin
         events.Clear();
     }
 
-    void IPhotoCameraListener.OnBeforeCaptureFrame(Transform cameraTargetCamera) => events.Add("before capture");
+    void IPhotoCameraListener.OnBeforeCaptureFrame(Transform cameraModelTransform) => events.Add("before capture");
 
     float IPhotoCameraListener.OnCheckForButtonPress(int heldBy, bool isLeft) => pull;
 

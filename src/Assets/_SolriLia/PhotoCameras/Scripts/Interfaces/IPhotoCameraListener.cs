@@ -10,7 +10,7 @@ namespace Meldator.PhotoCamera
         /// <summary>
         /// Event to get called before the picture is taken.
         /// </summary>
-        void OnBeforeCaptureFrame(Transform cameraTargetCamera);
+        void OnBeforeCaptureFrame(Transform cameraModelTransform);
 
         /// <summary>
         /// Check whether the camera is gripped, and whether the trigger is being pressed.
