@@ -16,7 +16,7 @@ namespace Meldator.PhotoCamera
         public float takePhotoTriggerLimit = 0.8f;
 
         // Which player is currently holding the camera.
-        [HideInInspector] public int heldBy = -1;
+        [HideInInspector] public int heldBy = PhotoCameraHandler.NO_HOLDER;
 
         public GrabbableData grabbable;
         public Camera targetCamera;

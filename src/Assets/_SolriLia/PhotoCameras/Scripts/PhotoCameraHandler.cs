@@ -34,7 +34,7 @@ namespace Meldator.PhotoCamera
         private const int REMOTE_PICTURE_WIDTH = 640;
         private const int REMOTE_PICTURE_HEIGHT = 640;
 
-        private const int NO_HOLDER = -1;
+        internal const int NO_HOLDER = -1;
 
         public PhotoCameraHandler(IPhotoCameraListener photoCameraListener, PhotoCameraData[] cameraDataArray, IPhotoCameraTracking tracking, GrabbableHandler grabbableHandler)
         {
