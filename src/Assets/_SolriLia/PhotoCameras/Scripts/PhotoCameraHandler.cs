@@ -180,7 +180,7 @@ namespace Meldator.PhotoCamera
                 currentCamera.targetCamera.Render();
                 RenderTexture.active = currentCamera.localRenderTexture;
                 currentCamera.localPicture.ReadPixels(new Rect(0, 0, LOCAL_PICTURE_WIDTH, LOCAL_PICTURE_HEIGHT), 0, 0);
-                currentCamera.localPicture.Apply(updateMipmaps: currentCamera.localRenderTexture);
+                currentCamera.localPicture.Apply(updateMipmaps: true);
 
                 SetTexture(currentCamera.localPicture, currentCamera.localPictureRenderer);
                 onTakePicture?.Invoke(cameraIndex, true);
@@ -194,7 +194,7 @@ namespace Meldator.PhotoCamera
                 currentCamera.targetCamera.Render();
                 RenderTexture.active = currentCamera.remoteRenderTexture;
                 currentCamera.remotePicture.ReadPixels(new Rect(0, 0, REMOTE_PICTURE_WIDTH, REMOTE_PICTURE_HEIGHT), 0, 0);
-                currentCamera.remotePicture.Apply(updateMipmaps: currentCamera.remoteRenderTexture);
+                currentCamera.remotePicture.Apply(updateMipmaps: true);
 
                 SetTexture(currentCamera.remotePicture, currentCamera.remotePictureRenderer);
                 onTakePicture?.Invoke(cameraIndex, false);
